@@ -100,7 +100,7 @@ public abstract class BaseNode : MonoBehaviour {
     {
         if (ExitWrapper == null) return;
         exitButton = ExitWrapper.Unwrap().GetComponent<ExitButton>();
-        exitButton.setEasyOutputs(EasyMode);
+        exitButton.setEasyOutputs(EasyMode, true);
     }
 
 	protected void HighlightOff() {

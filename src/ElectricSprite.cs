@@ -368,6 +368,7 @@ public class ElectricSprite : MonoBehaviour
                 resetDirection();
                 currentNode = currentPath.getNextNode();
                 currentPath = null;
+                CheckWin();
             }
 
             myBody.velocity = Vector2.zero;

@@ -56,10 +56,10 @@ public class PremadePathGen : EndlessPathGen {
                         generateNodeFromSerialized(nodes[curNode], GetEndOfCurrentPath());
                         ++curNode;
                     } else {
-                        // endedpath is never set here, so nothing in this method stops a later
-                        // call from building a second end.
+                        // endedpath stops a later call from building a second end.
                         if (!endedpath && EndAfterLoaded) {
                             this.GenerateEnd(path);
+                            endedpath = true;
                             return true;
                         }
 

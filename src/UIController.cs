@@ -710,6 +710,7 @@ public class UIController : MonoBehaviour {
         // be redrawn during the end animation.
         ClearUI();
         EndPaper.PlayEndgameAnimation(newLevel);
+        StartCoroutine(EndGameAnimation());
     }
 
     public void WinGame(bool newLevel) {
