@@ -1,0 +1,37 @@
+// Stand-in for the Unity engine, written for this project: the UI types (UnityEngine.UI) and the
+// event system (UnityEngine.EventSystems), state only; there is no UI ray casting.
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class Image : Graphic
+    {
+        public float fillAmount = 1f;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+    }
+
+    public class Button : MonoBehaviour { }
+
+    public class CanvasScaler : MonoBehaviour
+    {
+        public float matchWidthOrHeight;
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    // Always there; the pointer is never over UI and nothing is selected.
+    public class EventSystem : MonoBehaviour
+    {
+        public static EventSystem current { get; set; } = new EventSystem();
+        public GameObject currentSelectedGameObject => null;
+        public bool IsPointerOverGameObject() => false;
+    }
+}
