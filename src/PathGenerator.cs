@@ -255,6 +255,9 @@ public class PathGenerator : MonoBehaviour {
             } else {
                 return false;
             }
+        } else if (nextObj.GetComponent<Inverter>() != null) {
+            NextPath = nextObj.GetComponent<Inverter>().NextPath;
+            return (NextPath.nextNode == null);
         }
 
         // Reached for a start node or an unknown node; a start node with no path yet asks for
