@@ -149,7 +149,9 @@ public class AudioManager : MonoBehaviour
             IntroMusic.volume = 0;
         } else
         {
-            MainMusic.volume = MaxVolume;
+            // While dark, the crossfade owns the main track's volume.
+            if (!playingDark)
+                MainMusic.volume = MaxVolume;
             IntroMusic.volume = MaxVolume;
         }
     }
