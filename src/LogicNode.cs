@@ -290,6 +290,10 @@ public class LogicNode : BaseNode, EasyMode
             player = FindObjectOfType<ElectricSprite>();
         }
         CheckIfShouldDie();
+        if (!gameObject.active)
+        {
+            return;
+        }
         // After a loss the node stops evaluating and taking input.
         if (player != null && player.Lost())
         {

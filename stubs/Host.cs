@@ -171,7 +171,7 @@ public static class Host
     // In the scene, not destroyed, active in hierarchy.
     internal static bool IsLive(GameObject go)
     {
-        for (var t = go.transform; t != null; t = t.parentT)
+        for (var t = go.transform; t is not null; t = t.parentT)
             if (t.gameObject.destroyed || !t.gameObject.activeFlag || t.gameObject.isPrefab) return false;
         return true;
     }
@@ -290,7 +290,7 @@ public static class Host
     internal static void StopRoutinesIn(GameObject root)
     {
         foreach (var r in routines)
-            for (var t = r.owner.transform; t != null; t = t.parentT)
+            for (var t = r.owner.transform; t is not null; t = t.parentT)
                 if (t.gameObject == root) r.done = true;
     }
 

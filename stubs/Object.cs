@@ -143,7 +143,7 @@ public sealed class GameObject : Object
     {
         get
         {
-            for (var t = transform; t != null; t = t.parentT)
+            for (var t = transform; t is not null; t = t.parentT)
                 if (!t.gameObject.activeFlag) return false;
             return true;
         }
@@ -262,7 +262,7 @@ public class Transform : Component
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
-        for (var t = p; t != null; t = t.parentT)
+        for (var t = p; t is not null; t = t.parentT)
             if (t == this) return;
         var world = position;
         parentT?.children.Remove(this);
