@@ -77,7 +77,8 @@ public class LEDScore : MonoBehaviour
 		if (lit != target && Time.time - lastStep >= StepTime)
 		{
 			lastStep = Time.time;
-			show(lit + (target > lit ? 1 : -1));
+			lit += target > lit ? 1 : -1;
 		}
+		show(lit);
 	}
 }
