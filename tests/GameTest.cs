@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,17 +10,21 @@ using Xunit;
 
 /// <summary>
 /// Each test starts on an empty engine with its own save folder, a fresh save state and a fixed
-/// random seed.
+/// random seed; what the stand-ins print is kept in Log.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
     readonly string saveDir = Path.Combine(Path.GetTempPath(), "spark-test-" + Guid.NewGuid().ToString("N"));
+    protected readonly List<string> Log = new List<string>();
+    protected ElectricSprite Player;
+    protected UIController Ui;
 
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveDir);
         Environment.SetEnvironmentVariable("PLAYGAMES_SIGNIN", null);
         Host.Reset();
+        Host.Log = Log.Add;
         Scenes.RegisterAll();
         typeof(GameSaveState).GetField("gamestate", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         UnityEngine.Random.InitState(7);
@@ -28,6 +33,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Host.Reset();
+        Host.Log = Console.WriteLine;
         if (Directory.Exists(saveDir))
             Directory.Delete(saveDir, true);
     }
@@ -47,6 +53,24 @@ public abstract class GameTest : IDisposable
     protected static void Load(string scene)
     {
         Host.Load(scene);
+        Host.Run(0.1f);
+    }
+
+    /// <summary>Loads a level scene and finds its spark and HUD.</summary>
+    protected void Begin(string scene)
+    {
+        Load(scene);
+        Player = Find<ElectricSprite>();
+        Ui = Find<UIController>();
+    }
+
+    protected static Vector2 ExitOf(GameObject node) => node.GetComponent<BaseNode>().ExitWrapper.transform.position;
+
+    /// <summary>Runs until the spark stands on a node other than the one it left.</summary>
+    protected void Arrive(GameObject from)
+    {
+        for (int i = 0; i < 600 && (Player.currentNode == null || Player.currentNode == from); i++)
+            Host.Frame();
         Host.Run(0.1f);
     }
 }

@@ -264,77 +264,59 @@ public class MenuTests : GameTest
     [Fact]
     public void SignInButtonsAchievementsAndScoreUpload()
     {
-        var log = new List<string>();
-        Host.Log = log.Add;
-        try
-        {
-            Menu();
-            PlayGamesSignin signin = Find<PlayGamesSignin>();
-            Assert.True(Shown("SignOutButton"));
-            Assert.False(Shown("SignInButton"));
-            signin.SignOut();
-            Host.Frame();
-            Assert.True(Shown("SignInButton"));
-            Assert.False(Shown("SignOutButton"));
-            signin.SignIn();
-            Host.Frame();
-            Assert.True(Shown("SignOutButton"));
-            signin.ShowAchievements();
-            signin.ShowAllLeaderboard();
-            Assert.Contains("Play Games: ShowAchievementsUI()", log);
-            Assert.Contains("Play Games: ShowLeaderboardUI()", log);
+        Menu();
+        PlayGamesSignin signin = Find<PlayGamesSignin>();
+        Assert.True(Shown("SignOutButton"));
+        Assert.False(Shown("SignInButton"));
+        signin.SignOut();
+        Host.Frame();
+        Assert.True(Shown("SignInButton"));
+        Assert.False(Shown("SignOutButton"));
+        signin.SignIn();
+        Host.Frame();
+        Assert.True(Shown("SignOutButton"));
+        signin.ShowAchievements();
+        signin.ShowAllLeaderboard();
+        Assert.Contains("Play Games: ShowAchievementsUI()", Log);
+        Assert.Contains("Play Games: ShowLeaderboardUI()", Log);
 
-            Load("Easy");
-            Find<ElectricSprite>().AddScore(1200);
-            Host.Run(0.5f);
-            Press(KeyCode.Escape, 3);
-            Assert.Contains("Play Games: ReportScore(YOUR_EASY_LEADERBOARD_ID, 1200)", log);
-            Assert.Equal("Menu3", Scene);
+        Load("Easy");
+        Find<ElectricSprite>().AddScore(1200);
+        Host.Run(0.5f);
+        Press(KeyCode.Escape, 3);
+        Assert.Contains("Play Games: ReportScore(YOUR_EASY_LEADERBOARD_ID, 1200)", Log);
+        Assert.Equal("Menu3", Scene);
 
-            Environment.SetEnvironmentVariable("PLAYGAMES_SIGNIN", "fail");
-            Find<PlayGamesSignin>().SignIn();
-            Host.Frame();
-            Assert.True(Shown("SignInButton"));
-            Assert.False(Saved().AskToLogin);
-            Assert.Empty(Host.Errors);
-        }
-        finally
-        {
-            Host.Log = Console.WriteLine;
-        }
+        Environment.SetEnvironmentVariable("PLAYGAMES_SIGNIN", "fail");
+        Find<PlayGamesSignin>().SignIn();
+        Host.Frame();
+        Assert.True(Shown("SignInButton"));
+        Assert.False(Saved().AskToLogin);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
     public void AdShownOnQuitWhenDueButNotWhenDisabled()
     {
-        var log = new List<string>();
-        Host.Log = log.Add;
-        try
-        {
-            Menu();
-            Assert.True(Shown("AdDisableButton"));
-            Assert.False(Shown("DonateButton"));
-            AddSystem.Singleton.BetweenAdTime = 1;
-            Load("Easy");
-            Press(KeyCode.Escape, 3);
-            Assert.Single(log, "Advertisement: an ad was shown");
-            Assert.Equal("Menu3", Scene);
+        Menu();
+        Assert.True(Shown("AdDisableButton"));
+        Assert.False(Shown("DonateButton"));
+        AddSystem.Singleton.BetweenAdTime = 1;
+        Load("Easy");
+        Press(KeyCode.Escape, 3);
+        Assert.Single(Log, "Advertisement: an ad was shown");
+        Assert.Equal("Menu3", Scene);
 
-            Save.SetAdsDisabled(true);
-            Host.Frame();
-            Assert.True(Shown("DonateButton"));
-            Assert.False(Shown("AdDisableButton"));
-            Load("Easy");
-            Host.Run(1.5f);
-            Press(KeyCode.Escape, 3);
-            Assert.Single(log, "Advertisement: an ad was shown");
-            Assert.Equal("Menu3", Scene);
-            Assert.Empty(Host.Errors);
-        }
-        finally
-        {
-            Host.Log = Console.WriteLine;
-        }
+        Save.SetAdsDisabled(true);
+        Host.Frame();
+        Assert.True(Shown("DonateButton"));
+        Assert.False(Shown("AdDisableButton"));
+        Load("Easy");
+        Host.Run(1.5f);
+        Press(KeyCode.Escape, 3);
+        Assert.Single(Log, "Advertisement: an ad was shown");
+        Assert.Equal("Menu3", Scene);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]

@@ -9,38 +9,18 @@ using Xunit;
 /// </summary>
 public class TrackTests : GameTest
 {
-    ElectricSprite spark;
-    UIController ui;
-
-    void Begin(string scene)
-    {
-        Load(scene);
-        spark = Find<ElectricSprite>();
-        ui = Find<UIController>();
-    }
-
-    string Power => ui.Power.text;
-
-    static Vector2 ExitOf(GameObject node) => node.GetComponent<BaseNode>().ExitWrapper.transform.position;
+    string Power => Ui.Power.text;
 
     static LogicGate[] Switches(LogicNode node) =>
         node.Buttons.Select(b => b.GetComponentInChildren<LogicGate>()).ToArray();
 
     static bool Output(LogicNode node) => Get<bool>(node, "output");
 
-    // Waits until the spark stands on a node other than the one it left.
-    void Arrive(GameObject from)
-    {
-        for (int i = 0; i < 600 && (spark.currentNode == null || spark.currentNode == from); i++)
-            Host.Frame();
-        Host.Run(0.1f);
-    }
-
-    // Leaves the spark's node: a fork by a click above or below it, any other node by its exit
+    // Leaves the Player's node: a fork by a click above or below it, any other node by its exit
     // (a logic node solved first); returns the node reached.
     GameObject Pass(bool top = true)
     {
-        GameObject node = spark.currentNode;
+        GameObject node = Player.currentNode;
         if (node.GetComponent<SwitchNode>() != null)
             Host.Click((Vector2)node.transform.position + new Vector2(0, top ? 1 : -1));
         else
@@ -50,7 +30,7 @@ public class TrackTests : GameTest
             Host.Click(ExitOf(node));
         }
         Arrive(node);
-        return spark.currentNode;
+        return Player.currentNode;
     }
 
     // Clicks the fewest switches that make the node's output true, found by trying each set.
@@ -78,8 +58,8 @@ public class TrackTests : GameTest
         Host.Frame();
     }
 
-    // The node the spark's current node leads to (built when the spark arrived there).
-    string Ahead() => spark.currentNode.GetComponent<BaseNode>().NextPath.nextNode.name.Replace("(Clone)", "");
+    // The node the Player's current node leads to (built when the Player arrived there).
+    string Ahead() => Player.currentNode.GetComponent<BaseNode>().NextPath.nextNode.name.Replace("(Clone)", "");
 
     readonly HashSet<string> seen = new HashSet<string>();
 
@@ -97,7 +77,7 @@ public class TrackTests : GameTest
 
     void PassUntil<T>() where T : Component
     {
-        while (spark.currentNode.GetComponent<T>() == null)
+        while (Player.currentNode.GetComponent<T>() == null)
             Pass();
     }
 
@@ -105,26 +85,26 @@ public class TrackTests : GameTest
     public void StartExitStartsTheRunAndNodesFarBehindAreDestroyed()
     {
         Begin("Easy");
-        GameObject start = spark.currentNode;
+        GameObject start = Player.currentNode;
         GameObject first = start.GetComponent<StartNode>().NextPath.nextNode;
         Assert.NotNull(first); // generated ahead before the run starts
         Host.Run(1);
-        Assert.False(spark.started);
-        Assert.Equal(Vector3.zero, spark.transform.position);
+        Assert.False(Player.started);
+        Assert.Equal(Vector3.zero, Player.transform.position);
 
         Host.Click(Scenes.StartExit);
         Host.Run(0.2f);
-        Assert.True(spark.started);
-        Assert.InRange(spark.transform.position.x, 0.5f, first.transform.position.x);
+        Assert.True(Player.started);
+        Assert.InRange(Player.transform.position.x, 0.5f, first.transform.position.x);
         Arrive(start);
-        Assert.Same(first, spark.currentNode);
-        while (spark.transform.position.x < 80)
+        Assert.Same(first, Player.currentNode);
+        while (Player.transform.position.x < 80)
         {
-            float x = spark.transform.position.x;
+            float x = Player.transform.position.x;
             Assert.True(Pass().transform.position.x > x);
         }
         Assert.True(start == null);
-        Assert.DoesNotContain(FindAll<BaseNode>(), n => n.transform.position.x < spark.transform.position.x - 50);
+        Assert.DoesNotContain(FindAll<BaseNode>(), n => n.transform.position.x < Player.transform.position.x - 50);
         Assert.Empty(Host.Errors);
     }
 
@@ -133,18 +113,18 @@ public class TrackTests : GameTest
     {
         Begin("Easy");
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         // A two-switch node reached with a combo to lose.
         LogicNode node;
-        while ((node = spark.currentNode.GetComponent<LogicNode>()) == null || node.Buttons.Length != 2 || ui.Combo.text == "0")
+        while ((node = Player.currentNode.GetComponent<LogicNode>()) == null || node.Buttons.Length != 2 || Ui.Combo.text == "0")
             Pass();
         Assert.False(Output(node));
         int power = int.Parse(Power);
         Host.Click(ExitOf(node.gameObject));
         Host.Run(0.1f);
         Assert.InRange(int.Parse(Power), power - 18, power - 15); // one health point is 16.5
-        Assert.Equal("0", ui.Combo.text);
-        Assert.Same(node.gameObject, spark.currentNode);
+        Assert.Equal("0", Ui.Combo.text);
+        Assert.Same(node.gameObject, Player.currentNode);
 
         LogicGate second = Switches(node)[1];
         bool was = second.output;
@@ -155,15 +135,15 @@ public class TrackTests : GameTest
         Host.Frame();
         Assert.Equal(was, second.output);
         Solve(node);
-        int score = int.Parse(ui.Score.text);
+        int score = int.Parse(Ui.Score.text);
         Host.Click(ExitOf(node.gameObject));
         Host.Run(0.1f);
-        Assert.Equal(score + 33, int.Parse(ui.Score.text));
+        Assert.Equal(score + 33, int.Parse(Ui.Score.text));
         ScoreFlourish flourish = Find<ScoreFlourishManager>().Flourish;
         Assert.True(flourish.gameObject.activeSelf);
         Assert.Equal("+33", flourish.Text.text);
         Arrive(node.gameObject);
-        Assert.NotNull(spark.currentNode); // the spark went on
+        Assert.NotNull(Player.currentNode); // the Player went on
         Assert.Empty(Host.Errors);
     }
 
@@ -172,9 +152,9 @@ public class TrackTests : GameTest
     {
         Begin("Hard");
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         PassUntil<LogicNode>();
-        LogicNode node = spark.currentNode.GetComponent<LogicNode>();
+        LogicNode node = Player.currentNode.GetComponent<LogicNode>();
         int power = int.Parse(Power);
         Host.Click(node.Buttons[0].transform.position);
         Host.Run(0.1f);
@@ -190,14 +170,14 @@ public class TrackTests : GameTest
     {
         Begin("Easy");
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         foreach (bool top in new[] { true, false })
         {
             PassUntil<SwitchNode>();
-            SwitchNode fork = spark.currentNode.GetComponent<SwitchNode>();
+            SwitchNode fork = Player.currentNode.GetComponent<SwitchNode>();
             GameObject expected = (top ? fork.TopPath : fork.BottomPath).nextNode;
             Assert.Same(expected, Pass(top));
-            Assert.Equal(fork.transform.position.y + (top ? 4 : -4), spark.transform.position.y, 3);
+            Assert.Equal(fork.transform.position.y + (top ? 4 : -4), Player.transform.position.y, 3);
         }
         Assert.Empty(Host.Errors);
     }
@@ -207,7 +187,7 @@ public class TrackTests : GameTest
     {
         Begin("OrAnd");
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         PassUntil<OpAmpNode>();
         Host.Run(2);
         int power = int.Parse(Power);
@@ -215,25 +195,25 @@ public class TrackTests : GameTest
         Assert.True(int.Parse(Power) > power + 15);
 
         Inductor inductor = Pass(true).GetComponent<Inductor>();
-        Assert.Equal("", ui.HintCount.text);
-        Assert.False(spark.HintObject.activeSelf);
+        Assert.Equal("", Ui.HintCount.text);
+        Assert.False(Player.HintObject.activeSelf);
         Host.Click(ExitOf(inductor.gameObject));
         for (int i = 0; i < 180 && inductor.HelperSprite.activeSelf; i++)
             Host.Frame();
         Assert.False(inductor.HelperSprite.activeSelf);
-        Assert.True((inductor.HelperSprite.transform.position - spark.HintObject.transform.position).magnitude < 0.5f);
+        Assert.True((inductor.HelperSprite.transform.position - Player.HintObject.transform.position).magnitude < 0.5f);
         Host.Frame();
-        Assert.Equal("1", ui.HintCount.text);
-        Assert.True(spark.HintObject.activeSelf);
+        Assert.Equal("1", Ui.HintCount.text);
+        Assert.True(Player.HintObject.activeSelf);
         Assert.Empty(Host.Errors);
 
         Begin("Tutorial3");
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
-        Assert.NotNull(spark.currentNode.GetComponent<Inverter>());
-        Assert.False(spark.IsPositive());
+        Arrive(Player.currentNode);
+        Assert.NotNull(Player.currentNode.GetComponent<Inverter>());
+        Assert.False(Player.IsPositive());
         Pass();
-        Assert.True(spark.IsPositive());
+        Assert.True(Player.IsPositive());
         Assert.Empty(Host.Errors);
     }
 
@@ -241,22 +221,22 @@ public class TrackTests : GameTest
     public void HintShowsTheValuesOfTheExitAndGateOutputs()
     {
         Begin("Easy");
-        spark.AddHint();
-        spark.AddHint();
-        spark.Hint(); // the start node is no logic node: nothing spent
+        Player.AddHint();
+        Player.AddHint();
+        Player.Hint(); // the start node is no logic node: nothing spent
         Host.Frame();
-        Assert.Equal("2", ui.HintCount.text);
+        Assert.Equal("2", Ui.HintCount.text);
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         PassUntil<LogicNode>();
-        LogicNode node = spark.currentNode.GetComponent<LogicNode>();
+        LogicNode node = Player.currentNode.GetComponent<LogicNode>();
         LogicGate[] gates = node.Columns.SelectMany(c => c.LogicGates).ToArray();
         Assert.DoesNotContain(gates, g => g.outputStatus.activeSelf || g.outputStatusBlack.activeSelf);
 
-        spark.Hint();
-        spark.Hint(); // one hint a node
+        Player.Hint();
+        Player.Hint(); // one hint a node
         Host.Frame();
-        Assert.Equal("1", ui.HintCount.text);
+        Assert.Equal("1", Ui.HintCount.text);
         Assert.Equal(1 + gates.Length, FindAll<HintSpriteMove>().Count(h => h.gameObject.activeInHierarchy));
         Host.Run(1.5f);
         Assert.True(node.EasyMode);
@@ -279,12 +259,12 @@ public class TrackTests : GameTest
         Begin("OrAnd");
         List<SerializedNode> file = SaveLoad.LoadLevel("OrAnd");
         Host.Click(Scenes.StartExit);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         // Taking the bottom branch: the switch (3) has node 4 on top and node 5 below.
         string[] kinds = { "OpAmp", "LogicNode1", "LogicNode2", "LogicNode3", "Inductor", "Fork" };
         foreach (int i in new[] { 0, 1, 2, 3, 5, 6 })
         {
-            GameObject node = spark.currentNode;
+            GameObject node = Player.currentNode;
             Assert.Equal(kinds[(int)file[i].nodeType] + "(Clone)", node.name);
             if (node.GetComponent<LogicNode>() is LogicNode logic)
             {
@@ -295,7 +275,7 @@ public class TrackTests : GameTest
                 Assert.Equal(kinds[(int)file[4].nodeType] + "(Clone)", fork.TopPath.nextNode.name);
             Pass(false);
         }
-        GameObject end = spark.currentNode;
+        GameObject end = Player.currentNode;
         Assert.StartsWith("PathEnd", end.name);
         Host.Run(3);
         Assert.Single(Host.Objects, g => g.name.StartsWith("PathEnd"));
@@ -303,9 +283,9 @@ public class TrackTests : GameTest
 
         Host.Click(ExitOf(end));
         Host.Run(5);
-        Assert.True(ui.Continue.gameObject.activeSelf);
-        Assert.False(ui.Restart.gameObject.activeSelf);
-        Assert.Equal("" + spark.GetScore(), ui.EndScore.text);
+        Assert.True(Ui.Continue.gameObject.activeSelf);
+        Assert.False(Ui.Restart.gameObject.activeSelf);
+        Assert.Equal("" + Player.GetScore(), Ui.EndScore.text);
         Assert.Single(Host.Objects, g => g.name.StartsWith("PathEnd"));
         Assert.Empty(Host.Errors);
     }
@@ -320,12 +300,12 @@ public class TrackTests : GameTest
         for (int i = 0; i < 20; i++)
         {
             Host.Frame();
-            speed = Mathf.Max(speed, spark.myBody.velocity.magnitude);
+            speed = Mathf.Max(speed, Player.myBody.velocity.magnitude);
         }
         Assert.Equal(11f, speed, 3);
-        Arrive(spark.currentNode);
+        Arrive(Player.currentNode);
         PassUntil<LogicNode>();
-        LogicNode node = spark.currentNode.GetComponent<LogicNode>();
+        LogicNode node = Player.currentNode.GetComponent<LogicNode>();
         Host.Run(5);
         Host.Click(ExitOf(node.gameObject)); // a wrong exit
         Host.Run(0.1f);
@@ -333,7 +313,7 @@ public class TrackTests : GameTest
         Pass();
         PassUntil<LogicNode>();
         Pass(); // a logic node left in time would raise the combo
-        Assert.Equal("0", ui.Combo.text);
+        Assert.Equal("0", Ui.Combo.text);
         Assert.Empty(Host.Errors);
     }
 
@@ -341,18 +321,18 @@ public class TrackTests : GameTest
     public void HardGateComesOncePerGoalAtLeastFiveCallsApartAndCasualHasNoOpAmps()
     {
         Begin("Easy");
-        spark.AddScore(1250); // within 300 of the first goal from the start
+        Player.AddScore(1250); // within 300 of the first goal from the start
         var calls = new List<string> { Ahead() };
         Track(calls, 6);
         Assert.Equal(new[] { "LogicNode3", "OpAmp" }, calls.Skip(4));
         Assert.DoesNotContain("LogicNode3", calls.Take(4));
         // Standing on the hard gate: back under the goal, so its award tops the score up to the
         // first goal and no further.
-        spark.AddScore(1300 - (int)spark.GetScore());
+        Player.AddScore(1300 - (int)Player.GetScore());
         Track(calls, 10);
         Assert.DoesNotContain("LogicNode3", calls.Skip(5));
-        Assert.InRange(spark.GetScore(), 1500, 2700);
-        spark.AddScore(2800 - (int)spark.GetScore());
+        Assert.InRange(Player.GetScore(), 1500, 2700);
+        Player.AddScore(2800 - (int)Player.GetScore());
         Track(calls, 11);
         Assert.Equal("LogicNode3", calls[10]);
         Assert.Empty(Host.Errors);
@@ -362,7 +342,7 @@ public class TrackTests : GameTest
         calls = new List<string> { Ahead() };
         seen.Clear();
         Track(calls, 4);
-        spark.AddScore(1400 - (int)spark.GetScore());
+        Player.AddScore(1400 - (int)Player.GetScore());
         Track(calls, 12);
         Assert.Equal("LogicNode3", calls[4]);
         Assert.DoesNotContain("OpAmp(Clone)", seen);
