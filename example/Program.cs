@@ -139,20 +139,24 @@ public static class Program
 			line.Append(go.name).Append(" (").Append(F(p.x)).Append(", ").Append(F(p.y)).Append(')');
 			Text t = go.GetComponent<Text>();
 			if (t != null)
-				line.Append(" text=\"").Append(t.text).Append('"');
+				line.Append(" text=\"").Append(t.text).Append('"').Append(t.enabled ? "" : " hidden");
+			if (go.transform.localScale != Vector3.one)
+				line.Append(" scale=").Append(F(go.transform.localScale.x));
 			Image image = go.GetComponent<Image>();
 			if (image != null)
-			{
-				Color c = image.color;
-				line.Append(" color=(").Append(F(c.r)).Append(", ").Append(F(c.g)).Append(", ")
-					.Append(F(c.b)).Append(", ").Append(F(c.a)).Append(") fill=").Append(F(image.fillAmount));
-			}
+				line.Append(" color=").Append(C(image.color)).Append(" fill=").Append(F(image.fillAmount));
 			AudioSource audio = go.GetComponent<AudioSource>();
 			if (audio != null)
 				line.Append(audio.isPlaying ? " audio=playing" : " audio=stopped").Append(" volume=").Append(F(audio.volume));
 			ParticleSystem particles = go.GetComponent<ParticleSystem>();
 			if (particles != null)
-				line.Append(particles.isPlaying ? " particles=playing" : " particles=stopped");
+				line.Append(particles.isPlaying ? " particles=playing" : " particles=stopped").Append(" start=").Append(C(particles.startColor));
+			Camera cam = go.GetComponent<Camera>();
+			if (cam != null)
+				line.Append(" size=").Append(F(cam.orthographicSize));
+			CanvasScaler scaler = go.GetComponent<CanvasScaler>();
+			if (scaler != null)
+				line.Append(" match=").Append(F(scaler.matchWidthOrHeight));
 			output.WriteLine(line.ToString());
 		}
 	}
@@ -160,5 +164,10 @@ public static class Program
 	static string F(float value)
 	{
 		return value.ToString("0.##", CultureInfo.InvariantCulture);
+	}
+
+	static string C(Color c)
+	{
+		return "(" + F(c.r) + ", " + F(c.g) + ", " + F(c.b) + ", " + F(c.a) + ")";
 	}
 }

@@ -334,11 +334,11 @@ public class LogicNode : BaseNode, EasyMode
 
                 for (int i = 0; i < Buttons.Length; i++)
                 {
-                    // With fewer than four buttons, key i flips button i; with exactly two
+                    // With up to four buttons, key i flips button i; with exactly two
                     // buttons, the third and fourth keys also flip buttons 0 and 1, so either hand
-                    // works. A three-button node would throw when key[3] is read.
+                    // works. Larger nodes take the mouse only.
                     if ((Input.GetMouseButtonDown(0) && Buttons[i].GetComponentInChildren<Collider2D>().OverlapPoint(worldPos)) || 
-                        Buttons.Length < key.Length && key[i] || Buttons.Length == 2 && key[i+2])
+                        Buttons.Length <= key.Length && key[i] || Buttons.Length == 2 && key[i+2])
                     {
 
                         Buttons[i].GetComponentInChildren<LogicGate>().Toggleoutput();

@@ -39,6 +39,7 @@ public class PlayGamesSignin : MonoBehaviour
 	}
 
 	public void SignIn() {
+		PlayGamesPlatform.Activate ();
 		Authenticate ();
 	}
 

@@ -388,8 +388,15 @@ public static class Input
 
 public static class Screen
 {
-    public static int width => 1920;
-    public static int height => 1080;
+    // UNITY_SCREEN=WIDTHxHEIGHT, or 1920x1080.
+    public static int width => Size(0, 1920);
+    public static int height => Size(1, 1080);
+
+    static int Size(int part, int fallback)
+    {
+        string[] parts = (Environment.GetEnvironmentVariable("UNITY_SCREEN") ?? "").Split('x');
+        return parts.Length == 2 && int.TryParse(parts[part], out int size) && size > 0 ? size : fallback;
+    }
 }
 
 public static class Application

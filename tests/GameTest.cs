@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveDir);
         Environment.SetEnvironmentVariable("PLAYGAMES_SIGNIN", null);
+        Environment.SetEnvironmentVariable("UNITY_SCREEN", null);
         Host.Reset();
         Host.Log = Log.Add;
         Scenes.RegisterAll();

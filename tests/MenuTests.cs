@@ -292,6 +292,14 @@ public class MenuTests : GameTest
         Host.Frame();
         Assert.True(Shown("SignInButton"));
         Assert.False(Saved().AskToLogin);
+
+        // A launch without automatic sign-in: the button signs in to Play Games.
+        Environment.SetEnvironmentVariable("PLAYGAMES_SIGNIN", null);
+        Host.Reset();
+        Menu();
+        Find<PlayGamesSignin>().SignIn();
+        Find<PlayGamesSignin>().ShowAllLeaderboard();
+        Assert.Equal("Play Games: ShowLeaderboardUI()", Log.Last());
         Assert.Empty(Host.Errors);
     }
 
@@ -322,9 +330,15 @@ public class MenuTests : GameTest
     [Fact]
     public void ScreenFittingAndEffects()
     {
+        Environment.SetEnvironmentVariable("UNITY_SCREEN", "1440x1080"); // 4:3 widens the view
         Load("Splash");
-        Assert.Equal(5f, Camera.main.orthographicSize); // 1920x1080 is 16:9: nothing to widen
+        Assert.Equal(5f * (16f / 9f) / (4f / 3f), Camera.main.orthographicSize, 3);
         Assert.Equal(0f, Find<CanvasScaler>().matchWidthOrHeight);
+        Environment.SetEnvironmentVariable("UNITY_SCREEN", "2520x1080"); // 21:9 matches height
+        Load("Splash");
+        Assert.Equal(5f, Camera.main.orthographicSize);
+        Assert.Equal(1f, Find<CanvasScaler>().matchWidthOrHeight);
+        Environment.SetEnvironmentVariable("UNITY_SCREEN", null);
 
         Load("Menu3");
         Transform clock = Named("Clock").transform, pulse = Named("PlayPulse").transform;

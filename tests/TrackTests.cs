@@ -144,6 +144,17 @@ public class TrackTests : GameTest
         Assert.Equal("+33", flourish.Text.text);
         Arrive(node.gameObject);
         Assert.NotNull(Player.currentNode); // the Player went on
+
+        // On a four-switch node key i flips switch i.
+        Begin("OrAnd");
+        Host.Click(Scenes.StartExit);
+        Arrive(Player.currentNode);
+        node = Pass().GetComponent<LogicNode>();
+        Host.PressKey(KeyCode.J);
+        Host.Frame();
+        Host.PressKey(KeyCode.Semicolon);
+        Host.Frame();
+        Assert.Equal(new[] { true, false, true, true }, Switches(node).Select(s => s.output));
         Assert.Empty(Host.Errors);
     }
 
