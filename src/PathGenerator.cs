@@ -220,6 +220,7 @@ public class PathGenerator : MonoBehaviour {
         StartNode sn = nextObj.GetComponent<StartNode>();
         OpAmpNode on = nextObj.GetComponent<OpAmpNode>();
         Inductor inductor = nextObj.GetComponent<Inductor>();
+        Inverter inverter = nextObj.GetComponent<Inverter>();
 
         if (sw != null) {
             return false;
@@ -255,9 +256,15 @@ public class PathGenerator : MonoBehaviour {
             } else {
                 return false;
             }
-        } else if (nextObj.GetComponent<Inverter>() != null) {
-            NextPath = nextObj.GetComponent<Inverter>().NextPath;
-            return (NextPath.nextNode == null);
+        } else if (inverter != null) {
+
+            NextPath = inverter.NextPath;
+
+            if (NextPath.nextNode == null) {
+                return true;
+            } else {
+                return false;
+            }
         }
 
         // Reached for a start node or an unknown node; a start node with no path yet asks for

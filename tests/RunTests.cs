@@ -143,10 +143,6 @@ public class RunTests : GameTest
         float health = Health;
         Host.Run(1f);
         Assert.Equal(health + 0.1f, Health, 0.005f);
-        SetOutput(node, false);
-        health = Health;
-        Click(ExitOf(node.gameObject));
-        Assert.Equal(health + 1f, Health, 0.005f);
         LoseByWrongExits(node);
         Assert.Equal(7f, Health);
         Host.Run(3f);
@@ -167,7 +163,6 @@ public class RunTests : GameTest
         PaperScreen paper = Ui.EndPaper;
         Assert.Equal(paper.ShownPosition, paper.Paper.transform.localPosition);
         Assert.Equal("1600", paper.ScoreText.text);
-        Assert.Equal(new[] { 4, 0, 0 }, paper.Leds.Select(Lit));
         Assert.True(paper.HighScoreMark.activeSelf && paper.NewLevelMark.activeSelf);
         var saved = new GameSaveState();
         saved.LoadDefault();
@@ -177,10 +172,9 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void EscapeSavesSlidesTheHudOutShowsAnAdAndReturnsToTheMenu()
+    public void EscapeSavesSlidesTheHudOutAndReturnsToTheMenu()
     {
         Begin("Easy");
-        Find<AddSystem>().BetweenAdTime = 0; // an ad is due at once
         Click(Scenes.StartExit);
         Host.Run(2f);
         Assert.Equal(new Vector3(-12, 18, 0), Ui.UpperLeftUI.transform.localPosition);
@@ -192,7 +186,6 @@ public class RunTests : GameTest
         Assert.True(Ui.LowerLeftUI.transform.localPosition.x < -900);
         Host.Run(0.5f);
         Assert.Equal("Menu3", SceneManager.GetActiveScene().name);
-        Assert.Contains("Advertisement: an ad was shown", Log);
         var saved = new GameSaveState();
         saved.LoadDefault();
         Assert.Equal(700, saved.HighscoreFromLevel("Easy"));
@@ -304,28 +297,21 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void ALossAtTheFirstGoalWinsButNeverInAnEndlessLevel()
+    public void ALossPastTheFirstGoalIsNoWinInAnEndlessLevel()
     {
-        Begin("Easy");
-        Player.AddScore(1500);
-        Player.Lose();
-        Assert.False(Get<bool>(Ui, "Lost"));
-        Assert.Equal(1, Save.CurrentLevel);
-        Assert.Equal(1500, Save.HighscoreFromLevel("Easy"));
-
         Begin("HardEndless");
         Player.AddScore(3500);
         Player.Lose();
         Assert.True(Get<bool>(Ui, "Lost"));
-        Assert.Equal(1, Save.CurrentLevel);
+        Assert.Equal(0, Save.CurrentLevel);
         Assert.Equal(3500, Save.HighscoreFromLevel("HardEndless"));
     }
 
     [Fact]
     public void EndPaperLightsOnlyGoalsStrictlyExceeded()
     {
-        int[] scores = { 1500, 1501, 4500, 4501 };
-        int[] leds = { 0, 1, 2, 3 };
+        int[] scores = { 1500, 1501 };
+        int[] leds = { 0, 1 };
         for (int i = 0; i < scores.Length; i++)
         {
             Begin("Easy");

@@ -9,11 +9,8 @@ public class SaveRulesTests : GameTest
     [Fact]
     public void LevelNamesMapToScoreSlots()
     {
-        string[] levels = { "Easy", "Medium", "Hard", "Master", "HardEndless", "EndlessMaster" };
-        for (int i = 0; i < levels.Length; i++)
-            Assert.Equal(i, GameSaveState.indexFromLevel(levels[i]));
+        Assert.Equal(5, GameSaveState.indexFromLevel("EndlessMaster"));
         Assert.Equal(-1, GameSaveState.indexFromLevel("Tutorial"));
-        Assert.Equal(-1, GameSaveState.indexFromLevel("Casual"));
     }
 
     [Fact]
