@@ -15,8 +15,6 @@ namespace UnityEngine.Advertisements
     {
         public static bool IsReady() => true;
 
-        public static void Show() => Show(null);
-
         public static void Show(ShowOptions options)
         {
             Host.Print("Advertisement: an ad was shown");

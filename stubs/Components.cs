@@ -93,10 +93,7 @@ public class Renderer : Component
     public bool enabled = true;
 }
 
-public class SpriteRenderer : Renderer
-{
-    public Color color = Color.white;
-}
+public class SpriteRenderer : Renderer { }
 
 // Moves its object by velocity at each fixed step; no gravity, no collisions.
 public class Rigidbody2D : Component

@@ -374,7 +374,7 @@ public static class Time
     public static float fixedDeltaTime => 0.02f;
 }
 
-public enum KeyCode { None = 0, Escape = 27, Space = 32, Semicolon = 59, A = 97, D = 100, F = 102, J = 106, K = 107, L = 108, S = 115 }
+public enum KeyCode { Escape = 27, Space = 32, Semicolon = 59, A = 97, D = 100, F = 102, J = 106, K = 107, L = 108, S = 115 }
 
 public static class Input
 {

@@ -35,10 +35,9 @@ public static class JsonUtility
         TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UseSerializedFields } },
         Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
     };
-    static readonly JsonSerializerOptions pretty = new(options) { WriteIndented = true };
 
-    public static string ToJson(object obj, bool prettyPrint = false) =>
-        obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : options);
+    public static string ToJson(object obj) =>
+        obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
 
     public static T FromJson<T>(string json)
     {

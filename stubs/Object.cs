@@ -122,8 +122,6 @@ public sealed class GameObject : Object
 
     public Transform transform { get; }
 
-    public GameObject() : this("New Game Object") { }
-
     // Pass typeof(RectTransform) to give a UI object a RectTransform.
     public GameObject(string name, params Type[] components)
     {
@@ -186,21 +184,21 @@ public sealed class GameObject : Object
 
     public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
-    // Depth first, this object first; inactive objects are skipped unless asked for.
-    public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+    // Depth first, this object first; inactive objects are skipped.
+    public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+    public T[] GetComponentsInChildren<T>()
     {
         var list = new List<T>();
-        Collect(list, includeInactive);
+        Collect(list);
         return list.ToArray();
     }
 
-    void Collect<T>(List<T> list, bool includeInactive)
+    void Collect<T>(List<T> list)
     {
-        if (!includeInactive && !activeInHierarchy) return;
+        if (!activeInHierarchy) return;
         list.AddRange(components.OfType<T>());
-        foreach (var child in transform.children) child.gameObject.Collect(list, includeInactive);
+        foreach (var child in transform.children) child.gameObject.Collect(list);
     }
 }
 
@@ -211,12 +209,9 @@ public class Component : Object
 
     public override string name { get => gameObject.name; set => gameObject.name = value; }
 
-    public override string ToString() => gameObject is null ? GetType().Name : base.ToString();
-
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
+    public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 }
 
 public class Behaviour : Component

@@ -20,7 +20,6 @@ namespace UnityEngine.SocialPlatforms
         void ReportScore(long score, string board, Action<bool> callback);
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
         void ShowAchievementsUI();
-        void ShowLeaderboardUI();
     }
 
     // The default platform. There is one local user, shared by every platform.
@@ -69,7 +68,6 @@ namespace UnityEngine
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) =>
             Active.ReportProgress(achievementID, progress, callback);
         public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
-        public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
 
         internal static void Reset()
         {
@@ -105,5 +103,5 @@ namespace GooglePlayGames
 namespace GooglePlayGames.BasicApi
 {
     // Placeholder, so that `using GooglePlayGames.BasicApi;` compiles.
-    public enum SignInStatus { Success, Canceled, InternalError }
+    public enum SignInStatus { }
 }

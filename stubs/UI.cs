@@ -31,7 +31,7 @@ namespace UnityEngine.EventSystems
     // Always there; the pointer is never over UI and nothing is selected.
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current { get; set; } = new EventSystem();
+        public static EventSystem current { get; } = new EventSystem();
         public GameObject currentSelectedGameObject => null;
         public bool IsPointerOverGameObject() => false;
     }
