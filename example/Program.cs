@@ -140,7 +140,7 @@ public static class Program
 			Text t = go.GetComponent<Text>();
 			if (t != null)
 				line.Append(" text=\"").Append(t.text).Append('"').Append(t.enabled ? "" : " hidden");
-			if (go.transform.localScale != Vector3.one)
+			if (!go.transform.localScale.Equals(Vector3.one))
 				line.Append(" scale=").Append(F(go.transform.localScale.x));
 			Image image = go.GetComponent<Image>();
 			if (image != null)
