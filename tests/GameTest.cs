@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -41,6 +42,16 @@ public abstract class GameTest : IDisposable
 
     protected static GameSaveState Save => GameSaveState.SingleGameState;
 
+    protected static string Scene => SceneManager.GetActiveScene().name;
+
+    /// <summary>The state as the save file holds it.</summary>
+    protected static GameSaveState Saved()
+    {
+        var saved = new GameSaveState();
+        saved.LoadDefault();
+        return saved;
+    }
+
     protected static T Find<T>() where T : Component =>
         Host.Objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
 
@@ -73,5 +84,35 @@ public abstract class GameTest : IDisposable
         for (int i = 0; i < 600 && (Player.currentNode == null || Player.currentNode == from); i++)
             Host.Frame();
         Host.Run(0.1f);
+    }
+
+    protected static LogicGate[] Switches(LogicNode node) =>
+        node.Buttons.Select(b => b.GetComponentInChildren<LogicGate>()).ToArray();
+
+    protected static bool Output(LogicNode node) => Get<bool>(node, "output");
+
+    /// <summary>Clicks the fewest switches that make the node's output as wanted, found by trying each set.</summary>
+    protected static void SetOutput(LogicNode node, bool want)
+    {
+        LogicGate[] sw = Switches(node);
+        bool[] was = sw.Select(s => s.output).ToArray();
+        var masks = Enumerable.Range(0, 1 << sw.Length).OrderBy(m => System.Numerics.BitOperations.PopCount((uint)m));
+        int mask = masks.First(m =>
+        {
+            for (int i = 0; i < sw.Length; i++)
+                sw[i].output = was[i] ^ ((m >> i) & 1) == 1;
+            node.CalculateLogic();
+            return Output(node) == want;
+        });
+        for (int i = 0; i < sw.Length; i++)
+            sw[i].output = was[i];
+        node.CalculateLogic();
+        for (int i = 0; i < sw.Length; i++)
+            if (((mask >> i) & 1) == 1)
+            {
+                Host.Click(node.Buttons[i].transform.position);
+                Host.Frame();
+            }
+        Host.Frame();
     }
 }

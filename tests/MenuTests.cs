@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,15 +20,6 @@ public class MenuTests : GameTest
     {
         LEDScore led = Named(name).GetComponent<LEDScore>();
         return led.LEDS.Count(i => i.color.Equals(led.OnColor));
-    }
-
-    static string Scene => SceneManager.GetActiveScene().name;
-
-    static GameSaveState Saved()
-    {
-        var saved = new GameSaveState();
-        saved.LoadDefault();
-        return saved;
     }
 
     /// <summary>Loads the menu and waits until any slide-in is over.</summary>

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -33,16 +31,6 @@ public class RunTests : GameTest
             Arrive(node);
         }
         return Player.currentNode.GetComponent<LogicNode>();
-    }
-
-    // Clicks switches in Gray-code order until the node's output is as wanted.
-    static void SetOutput(LogicNode node, bool want)
-    {
-        for (int k = 1; k < 600 && Get<bool>(node, "output") != want; k++)
-        {
-            Click(node.Buttons[System.Numerics.BitOperations.TrailingZeroCount(k) % node.Buttons.Length].transform.position);
-            node.CalculateLogic();
-        }
     }
 
     void Pass(LogicNode node)
@@ -164,8 +152,7 @@ public class RunTests : GameTest
         Assert.Equal(paper.ShownPosition, paper.Paper.transform.localPosition);
         Assert.Equal("1600", paper.ScoreText.text);
         Assert.True(paper.HighScoreMark.activeSelf && paper.NewLevelMark.activeSelf);
-        var saved = new GameSaveState();
-        saved.LoadDefault();
+        GameSaveState saved = Saved();
         Assert.Equal(1600, saved.HighscoreFromLevel("Easy"));
         Assert.Equal(1, saved.CurrentLevel);
         Assert.Empty(Host.Errors);
@@ -185,9 +172,8 @@ public class RunTests : GameTest
         Assert.True(Ui.UpperRightUI.transform.localPosition.x > 100);
         Assert.True(Ui.LowerLeftUI.transform.localPosition.x < -900);
         Host.Run(0.5f);
-        Assert.Equal("Menu3", SceneManager.GetActiveScene().name);
-        var saved = new GameSaveState();
-        saved.LoadDefault();
+        Assert.Equal("Menu3", Scene);
+        GameSaveState saved = Saved();
         Assert.Equal(700, saved.HighscoreFromLevel("Easy"));
         Assert.Equal(0, saved.CurrentLevel);
         Assert.Empty(Host.Errors);
@@ -234,16 +220,15 @@ public class RunTests : GameTest
         Host.Run(0.1f);
         Assert.False(gates.gameObject.activeSelf);
         Host.Run(2.5f);
-        Assert.Equal("Scene2", SceneManager.GetActiveScene().name);
-        var saved = new GameSaveState();
-        saved.LoadDefault();
+        Assert.Equal("Scene2", Scene);
+        GameSaveState saved = Saved();
         Assert.True(saved.TutorialPlayed);
         Assert.Empty(Host.Errors);
 
         // The skip button at the corner of the view goes straight to Scene2.
         Begin("Tutorial");
         Click(Find<TutorialEnder>().transform.position);
-        Assert.Equal("Scene2", SceneManager.GetActiveScene().name);
+        Assert.Equal("Scene2", Scene);
         Assert.Empty(Host.Errors);
     }
 

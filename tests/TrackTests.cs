@@ -11,11 +11,6 @@ public class TrackTests : GameTest
 {
     string Power => Ui.Power.text;
 
-    static LogicGate[] Switches(LogicNode node) =>
-        node.Buttons.Select(b => b.GetComponentInChildren<LogicGate>()).ToArray();
-
-    static bool Output(LogicNode node) => Get<bool>(node, "output");
-
     // Leaves the Player's node: a fork by a click above or below it, any other node by its exit
     // (a logic node solved first); returns the node reached.
     GameObject Pass(bool top = true)
@@ -26,36 +21,11 @@ public class TrackTests : GameTest
         else
         {
             if (node.GetComponent<LogicNode>() is LogicNode logic)
-                Solve(logic);
+                SetOutput(logic, true);
             Host.Click(ExitOf(node));
         }
         Arrive(node);
         return Player.currentNode;
-    }
-
-    // Clicks the fewest switches that make the node's output true, found by trying each set.
-    static void Solve(LogicNode node)
-    {
-        LogicGate[] sw = Switches(node);
-        bool[] was = sw.Select(s => s.output).ToArray();
-        var masks = Enumerable.Range(0, 1 << sw.Length).OrderBy(m => System.Numerics.BitOperations.PopCount((uint)m));
-        int mask = masks.First(m =>
-        {
-            for (int i = 0; i < sw.Length; i++)
-                sw[i].output = was[i] ^ ((m >> i) & 1) == 1;
-            node.CalculateLogic();
-            return Output(node);
-        });
-        for (int i = 0; i < sw.Length; i++)
-            sw[i].output = was[i];
-        node.CalculateLogic();
-        for (int i = 0; i < sw.Length; i++)
-            if (((mask >> i) & 1) == 1)
-            {
-                Host.Click(node.Buttons[i].transform.position);
-                Host.Frame();
-            }
-        Host.Frame();
     }
 
     // The node the Player's current node leads to (built when the Player arrived there).
@@ -134,7 +104,7 @@ public class TrackTests : GameTest
         Host.Click(node.Buttons[1].transform.position);
         Host.Frame();
         Assert.Equal(was, second.output);
-        Solve(node);
+        SetOutput(node, true);
         int score = int.Parse(Ui.Score.text);
         Host.Click(ExitOf(node.gameObject));
         Host.Run(0.1f);
