@@ -122,9 +122,9 @@ public class AudioManager : MonoBehaviour
             }
 
 
-            fading = false;
             yield return null;
         }
+        fading = false;
 
         // The last frame can stop short of 100 percent, so the final volumes are set exactly.
         if (dark)

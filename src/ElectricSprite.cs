@@ -579,9 +579,9 @@ public class ElectricSprite : MonoBehaviour
 
     private IEnumerator DelayDying()
     {
-        // Overlapping coroutines can clear this flag early, including one set by SetStopTime.
+        // Overlapping coroutines can clear this flag early; a pause from SetStopTime keeps it set.
         StopDecay = true;
         yield return new WaitForSeconds(0.4f);
-        StopDecay = false;
+        StopDecay = StopTime;
     }
 }

@@ -83,10 +83,8 @@ public class GameSaveState
 		// Unlocks the next level only when the level just played is the highest one reached.
 		if (CurrentLevel <= index && unlock)
 			CurrentLevel++;
-		// addDefaultScores replaces the list with zeros, so growing it wipes the stored scores.
-		// When Count equals index, no growth happens, and the following check then skips the
-		// write.
-		if (Scores.Count < index)
+		// Grows the list with zeros so that it holds the index, keeping the stored scores.
+		if (Scores.Count <= index)
 			addDefaultScores(index - Scores.Count + 1);
 		if (Scores.Count > index && Scores[index] < score)
 		{
@@ -141,7 +139,7 @@ public class GameSaveState
         var FILE = Path.Combine(Application.persistentDataPath, FILENAME);
         if (File.Exists(FILE))
         {
-            StreamReader sr = new StreamReader(FILE);
+            using StreamReader sr = new StreamReader(FILE);
             var savedData = ZPlayerPrefs.Decrypt(sr.ReadLine());
             Load(savedData);
             sr.Close();
@@ -218,7 +216,8 @@ public class GameSaveState
 
 	private void addDefaultScores(int count)
 	{
-		Scores = new List<int>();
+		if (Scores == null)
+			Scores = new List<int>();
 		for (int i = 0; i < count; i++)
 		{
 			Scores.Add(0);

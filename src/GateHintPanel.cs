@@ -10,8 +10,9 @@ public class GateHintPanel : HintPanel
     public List<GameObject> Lables;
 
     // Start is called before the first frame update
-    void Start()
+    protected override void Start()
     {
+        base.Start();
         highlights[0].Blink();
         Lables[0].active = true;
     }

@@ -23,7 +23,7 @@ public class HintPanel : MonoBehaviour
     public GameObject HintContainer;
 
     // Use this for initialization
-    void Start()
+    protected virtual void Start()
     {
         HintContainer.SetActive(false);
     }

@@ -75,7 +75,7 @@ public class HintSystem : MonoBehaviour
 
 	public void OldPassedThroughNode()
 	{
-		if (currentImage >= Hints.Count)
+		if (currentImage >= Hints.Count || FadingOut)
 			return;
 		HintPanel h = Hints[currentImage].GetComponent<HintPanel>();
 		if (!h.RequireSolution)

@@ -237,7 +237,7 @@ public class LogicNode : BaseNode, EasyMode
         {
             ps.Play();
         }
-        else if (!on && !ps.isPlaying)
+        else if (!on && ps.isPlaying)
         {
             ps.Stop();
         }
@@ -363,10 +363,11 @@ public class LogicNode : BaseNode, EasyMode
                 {
                     return;
                 }
-                // Wrong exits reset the combo and cost health; example nodes ignore exit clicks.
+                // Wrong exits reset the combo and cost health; example nodes, and nodes with no
+                // player, ignore exit clicks.
                 if (ExitClicked())
                 {
-                    if (Example)
+                    if (Example || player == null)
                     {
                         return;
                     }

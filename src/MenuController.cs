@@ -44,10 +44,12 @@ public class MenuController : MonoBehaviour {
 
     private string NextScene;
     private bool levelsUnlocked;
+    private List<MenuObject> pendingSparks = new List<MenuObject>();
 
     /// <summary>
     /// Accepts -1 (load scene) besides valid indices; -2 is only set from Start. Stopping all
-    /// coroutines also cancels pending sparks and message blinks, so both flags are reset here.
+    /// coroutines also cancels message blinks, so both flags are reset here, and pending sparks,
+    /// so they are started again.
     /// </summary>
     public void MoveToMenu(int i) {
         if (i < MenuPositions.Count || i == -1) {
@@ -62,6 +64,8 @@ public class MenuController : MonoBehaviour {
 
 
             StartCoroutine(MoveToPosition());
+            foreach (MenuObject o in pendingSparks.ToArray())
+                StartCoroutine(SparkMenuItem(o));
 
         }
     }
@@ -179,6 +183,7 @@ public class MenuController : MonoBehaviour {
             yield return null;
         }
         obj.Activate(true);
+        pendingSparks.Remove(obj);
         if (!SparkAudio.isPlaying) SparkAudio.Play();
 
     }
@@ -196,6 +201,7 @@ public class MenuController : MonoBehaviour {
         foreach (MenuObject o in LevelObjects) {
             o.Clear();
         }
+        pendingSparks.Clear();
 
         // Until the tutorial is played, every level stays cleared.
         if (!(save.TutorialPlayed)) {
@@ -210,10 +216,12 @@ public class MenuController : MonoBehaviour {
                 if (save.EasySparked) obj.Activate();
                 else
                 {
+                    pendingSparks.Add(obj);
                     StartCoroutine(SparkMenuItem(obj));
                 }
             }
             else if (obj.LevelIndex <= currentLevel && obj.LevelIndex > lastLevel ) {
+                pendingSparks.Add(obj);
                 StartCoroutine(SparkMenuItem(obj));
                 
             } else

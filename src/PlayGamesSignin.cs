@@ -100,6 +100,8 @@ public class PlayGamesSignin : MonoBehaviour
 	}
 
 	public static void ShowLeaderboards(String level) {
+		// Activated here too, as the saved setting may have skipped it at start.
+		PlayGamesPlatform.Activate ();
 		try {
 			Social.localUser.Authenticate (success => {
 				if (success) {
@@ -117,6 +119,7 @@ public class PlayGamesSignin : MonoBehaviour
 	}
 
 	public void ShowAllLeaderboard() {
+		PlayGamesPlatform.Activate ();
 		try {
 			Debug.LogWarning("CALLING ShowLeaderboards ALL");
 			Social.localUser.Authenticate(success => {

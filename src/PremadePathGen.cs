@@ -21,6 +21,7 @@ public class PremadePathGen : EndlessPathGen {
 
         if (nodes == null) {
             Debug.LogError("level load failed");
+            nodes = new List<SerializedNode>();
         }
     }
 	

@@ -269,6 +269,7 @@ public class UIController : MonoBehaviour {
 			if (last != -1 && latest != last) {
 				LEDScoreBubbles [last].SetPercent (1);
 				off = true;
+				lastInternalIndex = -1;
 			}
 			last = latest;
 			if (latest == -1) {

@@ -109,6 +109,12 @@ public class MenuTests : GameTest
         Menu();
         Assert.True(Shown("Select Hard"));
         Assert.False(Shown("Sparks Hard"));
+        // Back from a level, a screen button pressed during the slide-up still lets the new level spark.
+        SaveProgress(3, 2, 2000);
+        Load("Menu3");
+        Find<MenuController>().MoveToMenu(1);
+        Host.Run(2);
+        Assert.True(Shown("Select Master"));
         Assert.Empty(Host.Errors);
     }
 
@@ -287,6 +293,12 @@ public class MenuTests : GameTest
         Host.Reset();
         Menu();
         Find<PlayGamesSignin>().SignIn();
+        Find<PlayGamesSignin>().ShowAllLeaderboard();
+        Assert.Equal("Play Games: ShowLeaderboardUI()", Log.Last());
+        // The leaderboard button alone, on a launch without automatic sign-in, shows it on Play Games.
+        Save.SetLoginSetting(false);
+        Host.Reset();
+        Menu();
         Find<PlayGamesSignin>().ShowAllLeaderboard();
         Assert.Equal("Play Games: ShowLeaderboardUI()", Log.Last());
         Assert.Empty(Host.Errors);

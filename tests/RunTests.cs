@@ -201,7 +201,9 @@ public class RunTests : GameTest
         SetOutput(node, true);
         Assert.Equal(new[] { false, true, false, false }, Shown());
         Click(ExitOf(node.gameObject));
-        Host.Run(1.1f);
+        Host.Run(0.2f);
+        Assert.Equal(new[] { false, false, false, false }, Shown()); // the gate hint waits its delay
+        Host.Run(0.9f);
         Assert.Equal(new[] { false, false, true, false }, Shown());
         Assert.Equal(new[] { true, false }, gates.Lables.Select(l => l.activeSelf));
         Pass(NextLogicNode());

@@ -27,6 +27,11 @@ public class SaveRulesTests : GameTest
         Assert.Equal(1, Save.CurrentLevel);
         Assert.False(Save.SetScore("Casual", 5000, true));
         Assert.Equal(0, Save.HighscoreFromLevel("Casual"));
+        // A save with fewer entries than the level's index keeps its scores and grows to hold it.
+        Save.Load("{\"Scores\":[1600,400]}");
+        Assert.True(Save.SetScore("Master", 700, false));
+        Assert.Equal(1600, Save.HighscoreFromLevel("Easy"));
+        Assert.Equal(700, Save.HighscoreFromLevel("Master"));
     }
 
     [Fact]
