@@ -256,13 +256,13 @@ public class EndlessPathGen : PathGenerator
 		getProbsFromDifficulty();
 		GameObject gate = null;
 
-		float node = Random.Range(0.0f,150.0f);
+		float randNum = Random.Range(0.0f,150.0f);
 
-		if (node < veryHardProbability)
+		if (randNum < veryHardProbability)
 		{
 			gate = Instantiate(LogicGatePrefab8);
 		}
-		else if (node < hardProbability)
+		else if (randNum < hardProbability)
 		{
 			gate = Instantiate(LogicGatePrefab4);
 		}

@@ -428,24 +428,24 @@ public class LogicNode : BaseNode, EasyMode
 
         // Deeper nodes pay more: 33, 100 or 250 points for one, two or three columns, and 0 for
         // any other count.
-        int waitTime = 0;
+        int nodeScore = 0;
 
         if (Columns.Length == 1)
         {
-            waitTime = 33;
+            nodeScore = 33;
         }
         else if (Columns.Length == 2)
         {
-            waitTime = 100;
+            nodeScore = 100;
         }
         else if (Columns.Length == 3)
         {
-            waitTime = 250;
+            nodeScore = 250;
         }
 
         ExitComboCheck();
 
-        ScoreFlourishManager.GetManager().CelebrateScore(player.AddScore(waitTime), 1);
+        ScoreFlourishManager.GetManager().CelebrateScore(player.AddScore(nodeScore), 1);
         player.uiController.FlickerScores(1f, .001f);
         player.CompletedNode();
         // GetPath returns the next path only after this is set.

@@ -123,14 +123,14 @@ public class PathGenerator : MonoBehaviour {
     }
 
     public BaseNode GenerateInductorAndPath (PathObject lastPath) {
-        GameObject LogicNode = Instantiate(InductorPrefab);
-        Inductor n = LogicNode.GetComponent<Inductor>();
+        GameObject inductorObj = Instantiate(InductorPrefab);
+        Inductor n = inductorObj.GetComponent<Inductor>();
 
-        LogicNode.transform.position =
-            lastPath.nextPosition.position - (n.EntryPoint.position - LogicNode.transform.position);
+        inductorObj.transform.position =
+            lastPath.nextPosition.position - (n.EntryPoint.position - inductorObj.transform.position);
 
         
-        lastPath.nextNode = LogicNode;
+        lastPath.nextNode = inductorObj;
         n.LastPath = lastPath;
 
         Transform nextpos = n.ExitPoint;
@@ -141,23 +141,23 @@ public class PathGenerator : MonoBehaviour {
 
         pathobj2.transform.position = nextpos.position - (nextPath2.startPosition.position - nextPath2.transform.position);
 
-        nextPath2.lastNode = LogicNode;
+        nextPath2.lastNode = inductorObj;
         n.NextPath = nextPath2;
 
         return n;
     }
 
     public BaseNode GenerateOpAmpAndPath(PathObject lastPath) {
-        GameObject LogicNode = Instantiate(OpAmpPrefab);
-        OpAmpNode n = LogicNode.GetComponent<OpAmpNode>();
+        GameObject opAmpObj = Instantiate(OpAmpPrefab);
+        OpAmpNode n = opAmpObj.GetComponent<OpAmpNode>();
 
-        LogicNode.transform.position =
-            lastPath.nextPosition.position - (n.EntryPoint.position - LogicNode.transform.position);
+        opAmpObj.transform.position =
+            lastPath.nextPosition.position - (n.EntryPoint.position - opAmpObj.transform.position);
 
         // Endless mode heals less per op-amp than the default of 2.
         if (endless) n.HealAmmount = 0.8f;
 
-        lastPath.nextNode = LogicNode;
+        lastPath.nextNode = opAmpObj;
         n.LastPath = lastPath;
         n.EasyMode = this.HintsOn;
 
@@ -169,7 +169,7 @@ public class PathGenerator : MonoBehaviour {
 
         pathobj2.transform.position = nextpos.position - (nextPath2.startPosition.position - nextPath2.transform.position);
 
-        nextPath2.lastNode = LogicNode;
+        nextPath2.lastNode = opAmpObj;
         n.NextPath = nextPath2;
 
         return n;
