@@ -316,8 +316,7 @@ public class ElectricSprite : MonoBehaviour
         {
             lastDirection = temp - nextPosition;
         }
-        bool answer = (temp - nextPosition).magnitude < eps;
-        return answer;
+        return (temp - nextPosition).magnitude < eps;
     }
     //populate the NextPosition from  sensors, or path or DEFAULT
     private void UpdateNextPosition()
@@ -477,22 +476,21 @@ public class ElectricSprite : MonoBehaviour
     public void updateCamera()
     {
 
-        Color[] colors = Colors;
         Color result;
         //if in gradiant
         if (((int)(health) + 1 > 0) 
-           && (health + 1) < (colors.Length))
+           && (health + 1) < (Colors.Length))
         {
             
-            result = Color.Lerp(colors[(int)(health)], colors[(int)(health) + 1], health%1);
+            result = Color.Lerp(Colors[(int)(health)], Colors[(int)(health) + 1], health%1);
         }
         else if(health == 7)
         {
-            result = (colors[6]);
+            result = (Colors[6]);
         }
         else
         {
-            result = (colors[(int)(health)]);
+            result = (Colors[(int)(health)]);
         }
         mainCam.backgroundColor = result;
     }

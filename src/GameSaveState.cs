@@ -124,10 +124,9 @@ public class GameSaveState
     {
         var FILE = Path.Combine(Application.persistentDataPath, FILENAME);
         StreamWriter sw = new StreamWriter(FILE);
-        var gs = SaveToString();
         // The encrypted JSON is written as one line, and LoadDefault reads back only the first
         // line.
-        sw.WriteLine(ZPlayerPrefs.Encrypt(gs));
+        sw.WriteLine(ZPlayerPrefs.Encrypt(SaveToString()));
         sw.Close();
     }
 	

@@ -406,12 +406,12 @@ public class LogicNode : BaseNode, EasyMode
     public List<EasyMode> EasyModeObjects()
     {
         List<EasyMode> res = new List<EasyMode>();
-        res.Add((EasyMode)this);
+        res.Add(this);
         foreach (LogicColumn column in Columns)
         {
             foreach (LogicGate gate in column.LogicGates)
             {
-                res.Add((EasyMode)gate);
+                res.Add(gate);
             }
         }
 

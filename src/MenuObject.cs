@@ -85,7 +85,7 @@ public class MenuObject : MonoBehaviour {
 						// must hold at least Leds.Count entries.
 						float percent = ((float)highscore) / goals[i];
 						if (i > 0) {
-							percent = (highscore - goals[i - 1]) / ((float)goals[i] - (float)goals[i - 1]);
+							percent = (highscore - goals[i - 1]) / ((float)goals[i] - goals[i - 1]);
 						}
 
 						Leds[i].SetPercent(Mathf.Clamp01(percent));

@@ -273,14 +273,9 @@ public class PathGenerator : MonoBehaviour {
     }
 
     protected PathObject GetEndOfCurrentPath () {
-        GameObject currentNode = player.currentNode; 
-        PathObject NextPath = null;
-
-        BaseNode node = currentNode.GetComponent<BaseNode>();
-            // Assumes the current node has a BaseNode component.
-            NextPath = node.NextPath;
-
-        return NextPath;
+        BaseNode node = player.currentNode.GetComponent<BaseNode>();
+        // Assumes the current node has a BaseNode component.
+        return node.NextPath;
     }
 
 }

@@ -106,8 +106,7 @@ public class PlayGamesSignin : MonoBehaviour
 			Social.localUser.Authenticate (success => {
 				if (success) {
 					GameSaveState.SingleGameState.SetLoginSetting(true);
-					PlayGamesPlatform gm = ((PlayGamesPlatform)Social.Active);
-					gm.ShowLeaderboardUI(level);
+					((PlayGamesPlatform)Social.Active).ShowLeaderboardUI(level);
 				} else {
 					LoginFailure ();
 					GameSaveState.SingleGameState.SetLoginSetting(false);
