@@ -467,7 +467,7 @@ public class ElectricSprite : MonoBehaviour
             health += HealthDecayValue * Time.fixedDeltaTime;
         }
         // Strictly above 7 loses, and Lose pins health back to exactly 7.
-        if(health > 7f)
+        if(health > Maxhealth)
         {
             Lose();
         }
@@ -484,7 +484,7 @@ public class ElectricSprite : MonoBehaviour
             
             result = Color.Lerp(Colors[(int)(health)], Colors[(int)(health) + 1], health%1);
         }
-        else if(health == 7)
+        else if(health == Maxhealth)
         {
             result = (Colors[6]);
         }
@@ -505,7 +505,7 @@ public class ElectricSprite : MonoBehaviour
         health += 1;
         AddScore(-scoreLoss);
         hurtParticles.Play();
-        if(health > 7f)
+        if(health > Maxhealth)
         {
             Lose();
         }
@@ -513,12 +513,12 @@ public class ElectricSprite : MonoBehaviour
     public void QuitLose()
     {
         lost = true;
-        health = 7f;
+        health = Maxhealth;
     }
     public void Lose()
     {
         lost = true;
-        health = 7f;
+        health = Maxhealth;
         // A loss that still reaches the first score goal is shown as a win.
         if (SaveGameScore())
         {
