@@ -8,7 +8,7 @@ using UnityEngine;
 public class PathGenerator : MonoBehaviour {
     private static PathGenerator pathGenerator = null;
 
-    ///  levels sdifficult from basic, intermediate to advanced as indicated with the difficulty levels.
+    /// Level difficulties, from basic through intermediate to advanced, and endless.
     public enum LevelDifficulty {
         EASY = 0,
         MEDIUM = 1,

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 13-16 and 19 (combo, HUD, end of a run, quitting, tutorial) played through the level
-/// scenes, then the score, health, loss and combo-bar rules they rest on.
+/// Combo, HUD, end of a run, quitting and the tutorial played through the level scenes, then
+/// the score, health, loss and combo-bar rules they rest on.
 /// </summary>
 public class RunTests : GameTest
 {

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 8-12, 17 and 18: running a level, logic nodes, forks, op-amps, inductors, inverters,
-/// hints, premade levels and casual mode, played through the scenes with clicks and keys.
+/// Running a level, logic nodes, forks, op-amps, inductors, inverters, hints, premade levels
+/// and casual mode, played through the scenes with clicks and keys.
 /// </summary>
 public class TrackTests : GameTest
 {
