@@ -33,10 +33,10 @@ public class BackgroundLoop : MonoBehaviour
         {
             // Vertical mode uses the raw player y with no start offset and moves the y axis.
             var distance = Player.transform.position.y;
-            var newXPosition = -((distance * Scale) % (XMax));
+            var newYPosition = -((distance * Scale) % (XMax));
 
             var currentpos = gameObject.transform.localPosition;
-            currentpos.y = newXPosition;
+            currentpos.y = newYPosition;
             gameObject.transform.localPosition = currentpos;
         }
     }
